@@ -28,7 +28,7 @@ namespace Star_Miner
         public int Fuel, FuelPercent = 100;
         int initShields = 300;
         public int Shields, ShieldPercent = 100, Diamonds;
-        bool draw = true;
+        bool draw = true, f4Down;
         public bool IsDead;
         CollisionComponent collision;
         GravityComponent gravity;
@@ -184,11 +184,13 @@ namespace Star_Miner
             {
                 Angle += 0.1f * turnSpeed;
             }
-            if (k.IsKeyDown(Keys.F4))
+            if (k.IsKeyDown(Keys.F4) && !f4Down)
             {
                 GraphicsDeviceManager g = Game.Services.GetService(typeof(GraphicsDeviceManager)) as GraphicsDeviceManager;
                 g.IsFullScreen = !g.IsFullScreen;
+                g.ApplyChanges();
             }
+            f4Down = k.IsKeyDown(Keys.F4);
             // Angle 0 points up, so thrust adds sin to X and subtracts cos from Y. Each thrusting
             // frame costs 1 of 4000 fuel.
             if ((k.IsKeyDown(Keys.Up) || control.IsPressed("boost")) && Fuel > 0)
@@ -371,9 +373,8 @@ namespace Star_Miner
             {
                 if (view != null)
                 {
-                    // The position is drawn relative to view.Center, while the explosion uses
-                    // view.X and view.Y.
-                    destination = new Rectangle((int)(X - view.Center.X), (int)(Y - view.Center.Y), idleSprite.Width, idleSprite.Height);
+                    // The position is drawn relative to view.X and view.Y, like the explosion.
+                    destination = new Rectangle((int)(X - view.X), (int)(Y - view.Y), idleSprite.Width, idleSprite.Height);
                 }
                 else
                 {
