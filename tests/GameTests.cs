@@ -80,11 +80,19 @@ namespace StarMiner.Tests
             ProcessStartInfo start = new ProcessStartInfo("dotnet", "StarMiner.dll") { WorkingDirectory = AppContext.BaseDirectory };
             using (Process program = Process.Start(start))
             {
-                string window = Xdotool("search --sync --onlyvisible --pid " + program.Id).Trim().Split('\n')[0];
-                Xdotool("windowfocus --sync " + window);
-                Xdotool("keydown Escape sleep 0.3 keyup Escape");
-                Assert.True(program.WaitForExit(20000));
-                Assert.Equal(0, program.ExitCode);
+                try
+                {
+                    string window = Xdotool("search --sync --onlyvisible --pid " + program.Id).Trim().Split('\n')[0];
+                    Xdotool("windowfocus --sync " + window);
+                    Xdotool("keydown Escape sleep 0.3 keyup Escape");
+                    Assert.True(program.WaitForExit(20000));
+                    Assert.Equal(0, program.ExitCode);
+                }
+                finally
+                {
+                    if (!program.HasExited)
+                        program.Kill();
+                }
             }
         }
 
