@@ -64,7 +64,7 @@ namespace Star_Miner
 		private float angleToTarget;
 		private float angleDifference;
 
-		private SoundEffectInstance thrust;
+		public SoundEffectInstance thrust;
 		private SoundEffectInstance hit;
 		private SoundEffectInstance shields;
 		private SoundEffectInstance beeps;

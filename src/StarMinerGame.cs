@@ -20,7 +20,7 @@ namespace Star_Miner
         GravityComponent gravity = new GravityComponent();
         PlayerComponent player;
         PauseScreenComponent pause;
-        bool title, backWasDown;
+        bool title, backWasDown, startWasDown;
 
         public StarMinerGame()
         {
@@ -56,10 +56,7 @@ namespace Star_Miner
         private void ClearGame()
         {
             if (player != null)
-            {
-                player.Engine.Stop();
-                player.Thrust.Stop();
-            }
+                StopSounds();
             Components.Clear();
             collision.Clear();
             gravity.Clear();
@@ -68,10 +65,21 @@ namespace Star_Miner
             Services.RemoveService(typeof(ViewComponent));
         }
 
+        /// <summary>Stops the looped sounds of the ship and of every live enemy.</summary>
+        private void StopSounds()
+        {
+            player.Engine.Stop();
+            player.Thrust.Stop();
+            foreach (EnemyComponent enemy in collision.enemies)
+                enemy.thrust.Stop();
+        }
+
         internal void ShowTitle()
         {
             ClearGame();
             title = true;
+            // A key or finger still held from the game does not start the next one.
+            startWasDown = true;
             // The title's view never moves, so the background stands still behind the text.
             Components.Add(new BackgroundComponent(this, Content.Load<Texture2D>("background"), new ViewComponent(this), 0.5f));
         }
@@ -110,10 +118,12 @@ namespace Star_Miner
             backWasDown = backDown;
             if (title)
             {
+                bool startDown = k.IsKeyDown(Keys.Enter) || input.GetTouches().Count > 0;
                 if (back)
                     Exit();
-                else if (k.IsKeyDown(Keys.Enter) || input.GetTouches().Count > 0)
+                else if (startDown && !startWasDown)
                     NewGame();
+                startWasDown = startDown;
             }
             else if (pause.Show)
             {
@@ -129,8 +139,7 @@ namespace Star_Miner
             else if (back)
             {
                 pause.Show = true;
-                player.Engine.Stop();
-                player.Thrust.Stop();
+                StopSounds();
             }
             else
             {

@@ -57,10 +57,15 @@ namespace StarMiner.Tests
         /// <summary>A finger down on the screen point for a few frames, then lifted.</summary>
         internal void Tap(Point at)
         {
-            addTouch.Invoke(null, new object[] { 1, TouchLocationState.Pressed, at.ToVector2() });
+            Finger(TouchLocationState.Pressed, at);
             Frames(3);
-            addTouch.Invoke(null, new object[] { 1, TouchLocationState.Released, at.ToVector2() });
+            Finger(TouchLocationState.Released, at);
             Frames(2);
+        }
+
+        internal void Finger(TouchLocationState state, Point at)
+        {
+            addTouch.Invoke(null, new object[] { 1, state, at.ToVector2() });
         }
 
         /// <summary>A fresh game, started the way Restart and the title screen start one.</summary>

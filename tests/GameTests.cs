@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Input.Touch;
 using Star_Miner;
 using Xunit;
 
@@ -292,12 +293,20 @@ namespace StarMiner.Tests
         public void AtZeroShieldsTheShipExplodesAndTheGameGoesBackToTheTitle()
         {
             PlayerComponent player = f.NewGame();
+            Point boost = new Point(596, 405);
+            f.Finger(TouchLocationState.Pressed, boost);
             player.Shields = 0;
             f.Frames(2);
             Assert.True(player.IsDead);
             Assert.NotNull(f.Service<PlayerComponent>());
             f.Frames(35);
             Assert.Null(f.Service<PlayerComponent>());
+            f.Frames(5);
+            Assert.Null(f.Service<PlayerComponent>());
+            f.Finger(TouchLocationState.Released, boost);
+            f.Frames(2);
+            f.Tap(boost);
+            Assert.NotNull(f.Service<PlayerComponent>());
         }
 
         [Fact]
@@ -368,11 +377,14 @@ namespace StarMiner.Tests
         public void EscapePausesAndTheMenuResumesRestartsOrGoesToTheTitle()
         {
             PlayerComponent player = f.NewGame();
+            EnemyComponent enemy = Enemy(player.X + 100, player.Y);
+            enemy.thrust.Play();
             f.Press(2, Keys.Escape);
             f.Hold(Keys.Up);
             f.Frames(5);
             Assert.Equal(4000, player.Fuel);
             Assert.NotEqual(SoundState.Playing, player.Engine.State);
+            Assert.Equal(SoundState.Stopped, enemy.thrust.State);
             f.Tap(new Point(400, 192));
             f.Frames(5);
             Assert.True(player.Fuel < 4000);
