@@ -146,6 +146,12 @@ namespace Star_Miner
                 // Advancing by half a frame per update shows each explosion cell for two updates.
                 expIndexFloat += 0.5f;
                 expIndex = (int)expIndexFloat;
+                // Cells 0 to 15 fill the 4x4 sheet, so index 16 ends the animation, on screen or
+                // not.
+                if (expIndex >= 16)
+                {
+                    Delete();
+                }
             }
             base.Update(gameTime);
         }
@@ -165,8 +171,6 @@ namespace Star_Miner
                     new Rectangle(0, 0, sprite.Width, sprite.Height), color, angle,
                     new Vector2(sprite.Width / 2, sprite.Height / 2), flip, 0f);
                 }
-                    // The explosion is drawn only inside the view, so Delete runs only when the
-                    // asteroid is on screen.
                     if (dead)
                 {
                     // Cell index maps to column expIndex % 4 and row expIndex / 4; index 5 is
@@ -175,11 +179,6 @@ namespace Star_Miner
                         new Rectangle((expIndex % 4) * (explosion.Width / 4), (expIndex / 4) * (explosion.Height / 4), explosion.Width / 4, explosion.Height / 4),
                         Color.White, 0f,
                         new Vector2(explosion.Width / 8, explosion.Height / 8), SpriteEffects.None, 0f);
-                    // Cells 0 to 15 fill the 4x4 sheet, so index 16 ends the animation.
-                    if (expIndex >= 16)
-                    {
-                        Delete();
-                    }
                 }
             }
             base.Draw(gameTime);

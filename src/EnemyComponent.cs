@@ -171,10 +171,12 @@ namespace Star_Miner
 			}
 			else
 			{
-				// The explosion advances one frame every two updates; Draw removes the component
-				// once index 16 is reached.
+				// The explosion advances one frame every two updates; the component removes itself
+				// once index 16 is reached, on screen or not.
 				expIndexFloat += 0.5f;
 				expIndex = (int)expIndexFloat;
+				if (expIndex >= 4 * 4)
+					Delete();
 			}
 
 			base.Update(gameTime);
@@ -326,8 +328,8 @@ namespace Star_Miner
 					Game.Components.Add(laser);
 					collision.Add(laser);
 
-					// A new instance per shot lets overlapping laser sounds play together.
-					laserShot.CreateInstance().Play();
+					// Play takes a fresh pooled instance per shot, so overlapping laser sounds play together.
+					laserShot.Play();
 
 					shootTimer--;
 				}
@@ -463,8 +465,6 @@ namespace Star_Miner
 						0,
 						new Vector2(explosion.Width / 8, explosion.Height / 8),
 						SpriteEffects.None, 0);
-					if (expIndex >= 4 * 4)
-						Delete();
 				}
 			}
 			base.Draw(gameTime);

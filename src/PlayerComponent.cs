@@ -136,6 +136,11 @@ namespace Star_Miner
                 // before Delete.
                 expIndexFloat += 0.5f;
                 expIndex = (int)expIndexFloat;
+                // After frame 16 the component removes itself from the game.
+                if (expIndex >= 16)
+                {
+                    Delete();
+                }
             }
             base.Update(gameTime);
         }
@@ -246,8 +251,7 @@ namespace Star_Miner
                     laser.Initialize();
                     Game.Components.Add(laser);
                     collision.Add(laser);
-                    SoundEffectInstance instance = laserShot.CreateInstance();
-                    instance.Play();
+                    laserShot.Play();
                     shootTimer -= 1;
                 }
             }
@@ -391,18 +395,13 @@ namespace Star_Miner
             if (IsDead)
             {
                 // The explosion sheet is a 4x4 grid; expIndex picks the column by modulo and the
-                // row by division. The destination uses Width/4 for both sides.
-                spriteBatch.Draw(explosion, new Rectangle((int)(X - view.X), (int)(Y - view.Y), explosion.Width / 4, explosion.Width / 4),
+                // row by division. The destination uses Width/4 for both sides and is placed like the ship.
+                spriteBatch.Draw(explosion, new Rectangle(view != null ? (int)(X - view.X) : w / 2, view != null ? (int)(Y - view.Y) : h / 2, explosion.Width / 4, explosion.Width / 4),
                     new Rectangle(expIndex % 4 * (explosion.Width / 4),
                         expIndex / 4 * (explosion.Height / 4),
                         explosion.Width / 4,
                         explosion.Height / 4),
                     Color.White, 0, new Vector2(explosion.Width / 8, explosion.Height / 8), SpriteEffects.None, 0);
-                // After frame 16 the component removes itself from the game.
-                if (expIndex >= 16)
-                {
-                    Delete();
-                }
             }
 
             base.Draw(gameTime);
