@@ -50,7 +50,7 @@ namespace Star_Miner
             int yB = (int)((yView * modifier)%sh);
             // One 4x4 tile block per 800 pixels of screen width, never less than 4; a 1920-wide
             // screen gives 8.
-            int units = 4 * (int)Math.Floor(Game.GraphicsDevice.Viewport.Width/(float)800);
+            int units = 4 * (int)Math.Floor(Game.GraphicsDevice.Viewport.Width/800f);
             if (units < 4)
                 units = 4;
             // Loops run from -units/2+1 to units/2, so 4 units cover tiles -1 through 2 on each

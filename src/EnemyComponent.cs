@@ -159,7 +159,7 @@ namespace Star_Miner
 					UpdateAI();
 					// ShieldPercent is recomputed only while on screen, so death is also only
 					// detected after an on-screen frame; e.g. 40 of 100 shields gives 40.
-					ShieldPercent = (int)((float)Shields / (float)initShields * 100);
+					ShieldPercent = (int)((float)Shields / initShields * 100);
 				}
 				else
 				{
@@ -261,12 +261,11 @@ namespace Star_Miner
 					sprite = thrustSprite;
 
 					float speed = 0.3f;
-					float angle = Angle;
 
-					XMomentum += (float)(speed * Math.Sin(angle));
+					XMomentum += (float)(speed * Math.Sin(Angle));
 					// Thrust follows the same up-is-zero convention as the sprite: at Angle 0 the
 					// ship gains -0.3 on Y and nothing on X.
-					YMomentum -= (float)(speed * Math.Cos(angle));
+					YMomentum -= (float)(speed * Math.Cos(Angle));
 
 					if (thrust.State == SoundState.Stopped)
 					{

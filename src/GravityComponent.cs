@@ -78,7 +78,7 @@ namespace Star_Miner
 					angle.Normalize();
 					// Pull is 0.1 at the surface and falls to 0 at 250 units; at 125 units it is
 					// 0.05.
-					float f = (1 - (distance / (float)planetMaxDistance)) * planetGravity;
+					float f = (1 - (distance / planetMaxDistance)) * planetGravity;
 					player.XMomentum += angle.X * f;
 					player.YMomentum += angle.Y * f;
 				}
@@ -93,7 +93,7 @@ namespace Star_Miner
 				{
 					Vector2 angle = new Vector2(s.X, s.Y) - new Vector2(player.X, player.Y);
 					angle.Normalize();
-					float f = (1 - (distance / (float)sunMaxDistance)) * sunGravity;
+					float f = (1 - (distance / sunMaxDistance)) * sunGravity;
 					player.XMomentum += angle.X * f;
 					player.YMomentum += angle.Y * f;
 				}
@@ -112,7 +112,7 @@ namespace Star_Miner
 				{
 					Vector2 angle = new Vector2(p.X, p.Y) - new Vector2(enemy.X, enemy.Y);
 					angle.Normalize();
-					float f = (1 - (distance / (float)planetMaxDistance)) * planetGravity;
+					float f = (1 - (distance / planetMaxDistance)) * planetGravity;
 					enemy.XMomentum += angle.X * f;
 					enemy.YMomentum += angle.Y * f;
 				}
@@ -125,7 +125,7 @@ namespace Star_Miner
 				{
 					Vector2 angle = new Vector2(s.X, s.Y) - new Vector2(enemy.X, enemy.Y);
 					angle.Normalize();
-					float f = (1 - (distance / (float)sunMaxDistance)) * sunGravity;
+					float f = (1 - (distance / sunMaxDistance)) * sunGravity;
 					enemy.XMomentum += angle.X * f;
 					enemy.YMomentum += angle.Y * f;
 				}

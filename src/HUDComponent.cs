@@ -183,11 +183,11 @@ namespace Star_Miner
 		{
 			// Layout is designed for an 800×640 screen and scaled by the real viewport; on a
 			// 1600-wide screen ScreenUnitX(20) is 40.
-			return Game.GraphicsDevice.Viewport.Width / (float)800 * f;
+			return Game.GraphicsDevice.Viewport.Width / 800f * f;
 		}
 		private float ScreenUnitY(float f)
 		{
-			return Game.GraphicsDevice.Viewport.Height / (float)640 * f;
+			return Game.GraphicsDevice.Viewport.Height / 640f * f;
 		}
 	}
 }

@@ -60,10 +60,6 @@ namespace Star_Miner
 			// per frame.
 			ySpeed = (float)(Speed * -Math.Cos(Angle));
 
-			Vector2 temp = new Vector2(xSpeed, ySpeed);
-			temp.Normalize();
-			temp *= 40;
-
 			this.sprite = sprite;
 		}
 

@@ -27,13 +27,13 @@ namespace Star_Miner
             pixel = Game.Content.Load<Texture2D>("pixel");
             // Buttons sit centred horizontally at 40%, 60% and 80% of the screen height, scaled
             // against a 720-pixel reference height.
-            resume = new ButtonComponent(Game, "resumebutton", (int)(w / 2), (int)(h * 0.4f));
+            resume = new ButtonComponent(Game, "resumebutton", w / 2, (int)(h * 0.4f));
             resume.Scale = ScreenUnitY(1);
             resume.Initialize();
-            restart = new ButtonComponent(Game, "restartbutton", (int)(w / 2), (int)(h * 0.6f));
+            restart = new ButtonComponent(Game, "restartbutton", w / 2, (int)(h * 0.6f));
             restart.Scale = ScreenUnitY(1);
             restart.Initialize();
-            title = new ButtonComponent(Game, "titlebutton", (int)(w / 2), (int)(h * 0.8f));
+            title = new ButtonComponent(Game, "titlebutton", w / 2, (int)(h * 0.8f));
             title.Scale = ScreenUnitY(1);
             title.Initialize();
             spriteBatch = Game.Services.GetService(typeof(SpriteBatch)) as SpriteBatch;
@@ -80,7 +80,7 @@ namespace Star_Miner
             base.Draw(gameTime);
             // The header is scaled by width against 1280 while the buttons scale by height against
             // 720, so on a 1920x1080 screen both give 1.5.
-            spriteBatch.Draw(header, new Vector2((int)(w / 2), (int)(h * 0.15f)), new Rectangle(0, 0, header.Width, header.Height),
+            spriteBatch.Draw(header, new Vector2(w / 2, (int)(h * 0.15f)), new Rectangle(0, 0, header.Width, header.Height),
                 Color.White, 0, new Vector2(header.Width / 2, header.Height / 2), ScreenUnitX(1), SpriteEffects.None, 0);
         }
 

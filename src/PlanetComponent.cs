@@ -31,8 +31,6 @@ namespace Star_Miner
 
         protected override void LoadContent()
         {
-            // The random service fetched here is not used in this method.
-            Random random = Game.Services.GetService(typeof(Random)) as Random;
             player = Game.Services.GetService(typeof(PlayerComponent)) as PlayerComponent;
             spriteBatch = Game.Services.GetService(typeof(SpriteBatch)) as SpriteBatch;
 

@@ -122,8 +122,8 @@ namespace Star_Miner
                         Engine.Play();
                     }
 
-                    FuelPercent = (int)((float)(Fuel) / (float)(initFuel) * 100);
-                    ShieldPercent = (int)((float)(Shields) / (float)(initShields) * 100);
+                    FuelPercent = (int)((float)Fuel / initFuel * 100);
+                    ShieldPercent = (int)((float)Shields / initShields * 100);
                 }
             }
             else
@@ -202,9 +202,8 @@ namespace Star_Miner
             {
                 sprite = thrustSprite;
                 float amount = 0.3f;
-                float angle = Angle;
-                XMomentum += (float)(amount * Math.Sin(angle));
-                YMomentum -= (float)(amount * Math.Cos(angle));
+                XMomentum += (float)(amount * Math.Sin(Angle));
+                YMomentum -= (float)(amount * Math.Cos(Angle));
                 if (Thrust.State == SoundState.Stopped)
                 {
                     Thrust.Play();
@@ -215,9 +214,8 @@ namespace Star_Miner
             {
                 sprite = idleSprite;
                 float amount = 0.3f;
-                float angle = Angle;
-                XMomentum -= (float)(amount * Math.Sin(angle));
-                YMomentum += (float)(amount * Math.Cos(angle));
+                XMomentum -= (float)(amount * Math.Sin(Angle));
+                YMomentum += (float)(amount * Math.Cos(Angle));
                 if (Thrust.State == SoundState.Stopped)
                 {
                     Thrust.Play();
@@ -370,8 +368,7 @@ namespace Star_Miner
         public override void Draw(GameTime gameTime)
         {
             int w, h;
-            Viewport v = Game.GraphicsDevice.Viewport;
-            w = v.Width;
+            w = Game.GraphicsDevice.Viewport.Width;
             h = Game.GraphicsDevice.Viewport.Height;
             if (draw && !IsDead)
             {
