@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using MathHelper = Microsoft.Xna.Framework.MathHelper;
 using Microsoft.Xna.Framework.Media;
 
 namespace Star_Miner
@@ -411,16 +410,16 @@ namespace Star_Miner
 			}
 
 			float slowdown = 250;
-			float theshold = 0.00001f;
+			float threshold = 0.00001f;
 
 			// Momentum decays by 1/250 per frame, and values under 0.00001 are snapped to zero so
 			// drift actually stops.
 			XMomentum -= XMomentum / slowdown;
 			YMomentum -= YMomentum / slowdown;
 
-			if (Math.Abs(XMomentum) < theshold)
+			if (Math.Abs(XMomentum) < threshold)
 				XMomentum = 0;
-			if (Math.Abs(YMomentum) < theshold)
+			if (Math.Abs(YMomentum) < threshold)
 				YMomentum = 0;
 
 			Speed = (float)Math.Sqrt((0 - XMomentum) * (0 - XMomentum) + (0 - YMomentum) * (0 - YMomentum));

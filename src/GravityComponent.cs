@@ -74,13 +74,13 @@ namespace Star_Miner
 				distance = Vector2.Distance(new Vector2(p.X, p.Y), new Vector2(player.X, player.Y)) - planetBounds;
 				if (distance < planetMaxDistance && distance > 0)
 				{
-					Vector2 angle = new Vector2(p.X, p.Y) - new Vector2(player.X, player.Y);
-					angle.Normalize();
+					Vector2 direction = new Vector2(p.X, p.Y) - new Vector2(player.X, player.Y);
+					direction.Normalize();
 					// Pull is 0.1 at the surface and falls to 0 at 250 units; at 125 units it is
 					// 0.05.
 					float f = (1 - (distance / planetMaxDistance)) * planetGravity;
-					player.XMomentum += angle.X * f;
-					player.YMomentum += angle.Y * f;
+					player.XMomentum += direction.X * f;
+					player.YMomentum += direction.Y * f;
 				}
 			}
 			
@@ -91,11 +91,11 @@ namespace Star_Miner
 				distance = Vector2.Distance(new Vector2(s.X, s.Y), new Vector2(player.X, player.Y)) - sunBounds * 0.5f;
 				if (distance < sunMaxDistance && distance > 0)
 				{
-					Vector2 angle = new Vector2(s.X, s.Y) - new Vector2(player.X, player.Y);
-					angle.Normalize();
+					Vector2 direction = new Vector2(s.X, s.Y) - new Vector2(player.X, player.Y);
+					direction.Normalize();
 					float f = (1 - (distance / sunMaxDistance)) * sunGravity;
-					player.XMomentum += angle.X * f;
-					player.YMomentum += angle.Y * f;
+					player.XMomentum += direction.X * f;
+					player.YMomentum += direction.Y * f;
 				}
 			}
 		}
@@ -110,11 +110,11 @@ namespace Star_Miner
 				distance = Vector2.Distance(new Vector2(p.X, p.Y), new Vector2(enemy.X, enemy.Y)) - planetBounds;
 				if (distance < planetMaxDistance && distance > 0)
 				{
-					Vector2 angle = new Vector2(p.X, p.Y) - new Vector2(enemy.X, enemy.Y);
-					angle.Normalize();
+					Vector2 direction = new Vector2(p.X, p.Y) - new Vector2(enemy.X, enemy.Y);
+					direction.Normalize();
 					float f = (1 - (distance / planetMaxDistance)) * planetGravity;
-					enemy.XMomentum += angle.X * f;
-					enemy.YMomentum += angle.Y * f;
+					enemy.XMomentum += direction.X * f;
+					enemy.YMomentum += direction.Y * f;
 				}
 			}
 
@@ -123,11 +123,11 @@ namespace Star_Miner
 				distance = Vector2.Distance(new Vector2(s.X, s.Y), new Vector2(enemy.X, enemy.Y)) - sunBounds * 0.5f;
 				if (distance < sunMaxDistance && distance > 0)
 				{
-					Vector2 angle = new Vector2(s.X, s.Y) - new Vector2(enemy.X, enemy.Y);
-					angle.Normalize();
+					Vector2 direction = new Vector2(s.X, s.Y) - new Vector2(enemy.X, enemy.Y);
+					direction.Normalize();
 					float f = (1 - (distance / sunMaxDistance)) * sunGravity;
-					enemy.XMomentum += angle.X * f;
-					enemy.YMomentum += angle.Y * f;
+					enemy.XMomentum += direction.X * f;
+					enemy.YMomentum += direction.Y * f;
 				}
 			}
 		}

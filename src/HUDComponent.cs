@@ -166,11 +166,11 @@ namespace Star_Miner
 		}
 
 
-		private Vector2 ConvertToRadarCoordinates(Vector2 enemyPosition)
+		private Vector2 ConvertToRadarCoordinates(Vector2 position)
 		{
 			// Positions are turned into fractions of the world size; a point at the world centre
 			// lands at the radar centre.
-			Vector2 worldLocation = enemyPosition - new Vector2(world.Bounds.Left, world.Bounds.Top);
+			Vector2 worldLocation = position - new Vector2(world.Bounds.Left, world.Bounds.Top);
 			
 			float percentX = worldLocation.X / world.Bounds.Width;
 			float percentY = worldLocation.Y / world.Bounds.Height;
