@@ -392,7 +392,8 @@ namespace Star_Miner
             if (IsDead)
             {
                 // The explosion sheet is a 4x4 grid; expIndex picks the column by modulo and the
-                // row by division. The destination uses Width/4 for both sides and is placed like the ship.
+                // row by division. The destination uses Width/4 for both sides and is placed like
+                // the ship.
                 spriteBatch.Draw(explosion, new Rectangle(view != null ? (int)(X - view.X) : w / 2, view != null ? (int)(Y - view.Y) : h / 2, explosion.Width / 4, explosion.Width / 4),
                     new Rectangle(expIndex % 4 * (explosion.Width / 4),
                         expIndex / 4 * (explosion.Height / 4),
